@@ -73,21 +73,22 @@ namespace JelloPhysics
                 }
                 int edge = 0;
                 float edgeT = 0;
-                Vector2 move = new Vector2(float.MaxValue);
+                Vector2 move = new Vector2();
+                float depth = float.MaxValue;
                 for (int i = 0; i < edges.Count; i++)
                 {
                     Vector2 a = edges[i].Position;
                     Vector2 ab = edges[(i + 1) % edges.Count].Position - a;
                     float t = Math.Max(0f, Math.Min(1f, Vector2.Dot(p.Position - a, ab) / Vector2.Dot(ab, ab)));
                     Vector2 d = a + ab * t - p.Position;
-                    if (d.Length() < move.Length())
+                    if (d.Length() < depth)
                     {
                         edge = i;
                         edgeT = t;
                         move = d;
+                        depth = d.Length();
                     }
                 }
-                float depth = move.Length();
                 if (depth == 0f)
                 {
                     continue;

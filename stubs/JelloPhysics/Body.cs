@@ -12,6 +12,8 @@ namespace JelloPhysics
         private const float Friction = 0.2f;
 
         protected List<PointMass> mPointMasses = new List<PointMass>();
+        // The shape's vertices scaled, before rotation and placement: one per point mass.
+        protected List<Vector2> mShape = new List<Vector2>();
         private Vector2 mMin;
         private Vector2 mMax;
 
@@ -23,7 +25,8 @@ namespace JelloPhysics
         {
             foreach (Vector2 v in shape.Vertices)
             {
-                mPointMasses.Add(new PointMass(massPerPoint, position + rotate(new Vector2(v.X * scale.X, v.Y * scale.Y), angle)));
+                mShape.Add(new Vector2(v.X * scale.X, v.Y * scale.Y));
+                mPointMasses.Add(new PointMass(massPerPoint, position + rotate(mShape[mShape.Count - 1], angle)));
             }
             w.addBody(this);
         }
@@ -81,12 +84,13 @@ namespace JelloPhysics
                     Vector2 ab = edges[(i + 1) % edges.Count].Position - a;
                     float t = Math.Max(0f, Math.Min(1f, Vector2.Dot(p.Position - a, ab) / Vector2.Dot(ab, ab)));
                     Vector2 d = a + ab * t - p.Position;
-                    if (d.Length() < depth)
+                    float distance = d.Length();
+                    if (distance < depth)
                     {
                         edge = i;
                         edgeT = t;
                         move = d;
-                        depth = d.Length();
+                        depth = distance;
                     }
                 }
                 if (depth == 0f)

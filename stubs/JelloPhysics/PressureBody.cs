@@ -17,7 +17,6 @@ namespace JelloPhysics
         }
 
         private List<Spring> mSprings = new List<Spring>();
-        private List<Vector2> mShape = new List<Vector2>();
         private float mGasPressure;
         private float mShapeSpringK;
         private float mShapeSpringDamp;
@@ -30,7 +29,6 @@ namespace JelloPhysics
             mShapeSpringDamp = shapeSpringDamp;
             for (int i = 0; i < mPointMasses.Count; i++)
             {
-                mShape.Add(new Vector2(s.Vertices[i].X * scale.X, s.Vertices[i].Y * scale.Y));
                 addInternalSpring(i, (i + 1) % mPointMasses.Count, edgeSpringK, edgeSpringDamp);
             }
         }

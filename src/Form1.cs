@@ -50,6 +50,8 @@ namespace WinFormDemo
             }
 
             e.Graphics.DrawImage(image, 0, 0);
+            graphics.Dispose();
+            image.Dispose();
         }
 
         private void OnPaint(System.Drawing.Graphics graphics, List<Body> barBody, List<Polygon> ballList)
@@ -82,6 +84,8 @@ namespace WinFormDemo
 
                 graphics.DrawPath(pen, path);
                 graphics.FillPath(polygon.Fill, path);
+                pen.Dispose();
+                path.Dispose();
             }
 
             foreach (Polygon polygon in ballList)
@@ -106,6 +110,8 @@ namespace WinFormDemo
 
                 graphics.DrawPath(pen, path);
                 graphics.FillPath(polygon.Fill, path);
+                pen.Dispose();
+                path.Dispose();
             }
         }
     }
@@ -215,6 +221,7 @@ namespace WinFormDemo
             foreach (var body in staticBodies)
             {
                 world.removeBody(body);
+                ballList.Remove(body.ObjectTag as Polygon);
             }
 
             staticBodies.Clear();

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Drawing;
 using System.Linq;
 using System.Reflection;
@@ -70,6 +71,17 @@ namespace WinFormDemo.Tests
                 List<Body> onPanel = form.staticBodies.Where(b => Points(b).Any(p => p.X >= 0 && p.X < panel.Width && p.Y >= 0 && p.Y < panel.Height)).ToList();
                 Assert.NotEmpty(onPanel);
                 Assert.Equal(onPanel, form.world.Cast<Body>());
+
+                // Each repaint draws a full-panel frame off-screen; frames must not pile up in memory.
+                Process process = Process.GetCurrentProcess();
+                long before = process.WorkingSet64;
+                for (int i = 0; i < 100; i++)
+                {
+                    form.Refresh();
+                    panel.Update();
+                }
+                process.Refresh();
+                Assert.InRange(process.WorkingSet64 - before, long.MinValue, 100L << 20);
             }
         }
 

@@ -321,7 +321,7 @@ namespace WinFormDemo
                 }
 
                 List<CPoint> pointList = new List<CPoint>();
-                bool hittingBottom = false;
+                bool insidePanel = false;
                 // Worked example: for 622 pixels, one world unit is 12.44 pixels. The origin is at
                 // the panel centre and Y is flipped for the screen.
                 double xscale = height / 50.0;
@@ -332,15 +332,14 @@ namespace WinFormDemo
                     double ys = height / 2.0 - point.Position.Y * xscale;
                     if (ys >= 0 && ys < height && xs >= 0 && xs < width)
                     {
-                        // Despite the name, this is set when any point lies inside the panel. A
-                        // body is kept while at least one point is visible.
-                        hittingBottom = true;
+                        // A body is kept while at least one point is visible.
+                        insidePanel = true;
                     }
                     pointList.Add(new CPoint(xs, ys));
                 }
 
                 polygon.Points = pointList;
-                if (!hittingBottom)
+                if (!insidePanel)
                 {
                     // too far gone; nuke it. However, if we remove it
                     // too early we can destabilize the simulation,

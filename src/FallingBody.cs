@@ -21,7 +21,7 @@ namespace WinFormDemo
                 PointMass p = mPointMasses[i];
 
                 // Gravity
-                p.Force += new Vector2(0.0f, -9.8f) * mPointMasses[i].Mass;
+                p.Force += new Vector2(0.0f, -9.8f) * p.Mass;
             }
         }
     }

@@ -43,10 +43,7 @@ namespace WinFormDemo
             Form1 f1 = this.Parent as Form1;
             if (f1 != null)
             {
-                List<Body> barBody = f1.staticBodies;
-                List<Polygon> ballList = f1.ballList;
-
-                OnPaint(graphics, barBody, ballList);
+                OnPaint(graphics, f1.staticBodies, f1.ballList);
             }
 
             e.Graphics.DrawImage(image, 0, 0);
@@ -234,7 +231,7 @@ namespace WinFormDemo
             for (int i = 0; i < 10; ++i)
             { // Create various platforms of the above size to bounce off of
                 // Half-width lies in [3, 13) and half-height is 1.
-                float xrad = (float)((rand.NextDouble() * 10 + 3));
+                float xrad = (float)(rand.NextDouble() * 10 + 3);
                 ClosedShape rect = new ClosedShape();
                 rect.begin();
                 rect.addVertex(new Vector2(-xrad, -1));
@@ -312,7 +309,7 @@ namespace WinFormDemo
                     polygon = new Polygon();
                     // Alpha 50 makes the fill mostly transparent, so overlapping bodies stay
                     // visible.
-                    polygon.Fill = new System.Drawing.SolidBrush(Color.FromArgb(50, (byte)rand.Next(255), (byte)rand.Next(255), (byte)rand.Next(255)));
+                    polygon.Fill = new System.Drawing.SolidBrush(Color.FromArgb(50, rand.Next(255), rand.Next(255), rand.Next(255)));
                     polygon.StrokeThickness = 4.0f;
                     polygon.Stroke = borderBrush;
 
